@@ -37,8 +37,6 @@ namespace TELVEVIO.InfoPlatform.Web.Security
 
         public async Task ChallengeAsync(HttpAuthenticationChallengeContext context, CancellationToken cancellationToken)
         {
-            TELVEVIO.InfoPlatform.Core.Globals.Provider.SecurityContextProvider.Clear();
-
             IWebApiClaimsPrincipalProvider provider = GetProvider();
             if (provider != null)
             {

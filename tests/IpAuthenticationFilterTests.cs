@@ -16,7 +16,7 @@ namespace TELVEVIO.InfoPlatform.Web.Security.Tests
     [IpAuthenticationFilter]
     public class UserController : ApiController
     {
-        public string Get() { return User.Identity.Name; }
+        public string Get() { return Globals.Provider.SecurityContextProvider.Current?.Identity.Name; }
     }
 
     public class PlainProvider : IClaimsPrincipalProvider { }
@@ -54,7 +54,7 @@ namespace TELVEVIO.InfoPlatform.Web.Security.Tests
         }
 
         [Fact]
-        public async Task AuthenticateRunsOnceOnClearedContextAndSetsUser()
+        public async Task AuthenticateRunsOnceOnClearedContextAndKeepsUserForAction()
         {
             var response = await Send(this, "alice");
             Assert.Equal("\"alice\"", await response.Content.ReadAsStringAsync());
@@ -62,19 +62,17 @@ namespace TELVEVIO.InfoPlatform.Web.Security.Tests
         }
 
         [Fact]
-        public async Task ChallengeReachesResponseOnClearedContext()
+        public async Task ChallengeReachesResponse()
         {
             var response = await Send(this, null);
             Assert.Equal("Basic", response.Headers.WwwAuthenticate.ToString());
-            Assert.Null(Globals.Provider.SecurityContextProvider.Current);
         }
 
         [Fact]
         public async Task WithoutWebApiProviderCallIsAnonymousOnClearedContext()
         {
             var response = await Send(new PlainProvider(), null);
-            Assert.Equal("\"\"", await response.Content.ReadAsStringAsync());
-            Assert.Null(Globals.Provider.SecurityContextProvider.Current);
+            Assert.Equal("null", await response.Content.ReadAsStringAsync());
         }
     }
 }
